@@ -354,6 +354,9 @@ namespace PreviewIndSetup
 
             if (indCC22x64Folder != null && !File.Exists(indCC22x64Folder))
                 indCC22x64Folder = null;
+
+            if (indCC23x64Folder != null && !File.Exists(indCC23x64Folder))
+                indCC23x64Folder = null;
         }
 
         public String getIndCCFolder()

@@ -69,10 +69,12 @@ namespace PreviewIndSetup.Tests
             String gone = NewFile();
             File.Delete(gone);
             Register(Constants.VERSION_CC14_DOT, gone);
+            Register(Constants.VERSION_CC23_DOT, gone);
 
             RegistryReader reader = new InstallWorker().getRegistryReader();
 
             Assert.Null(reader.getIndCC14Folder());
+            Assert.Null(reader.getIndCC23x64Folder());
         }
 
         [Fact]

@@ -27,15 +27,15 @@ namespace PreviewIndSetup.Tests
             return path;
         }
 
-        String Register(String version, String path, String classesPath = @"SOFTWARE\Classes\CLSID")
+        String Register(String version, String path)
         {
             String classId = Guid.NewGuid().ToString("B");
             String appKey = KEY_BASE_APPLICATION + version;
             keys.Add(appKey);
-            keys.Add($@"{classesPath}\{classId}");
+            keys.Add($@"SOFTWARE\Classes\CLSID\{classId}");
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(appKey + @"\CLSID"))
                 key.SetValue(String.Empty, classId);
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey($@"{classesPath}\{classId}\LocalServer32"))
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey($@"SOFTWARE\Classes\CLSID\{classId}\LocalServer32"))
                 if (path != null)
                     key.SetValue(String.Empty, path);
             return classId;

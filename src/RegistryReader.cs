@@ -58,7 +58,7 @@ namespace PreviewIndSetup
             string lpSubKey,
             uint ulOptions,
             int samDesired,
-            out int phkResult);
+            out UIntPtr phkResult);
 
         /// <summary>
         /// Access rights for RegOpenKeyEx. WOW64_64Key or WOW64_32Key is OR-ed with QueryValue to
@@ -82,11 +82,11 @@ namespace PreviewIndSetup
         }
 
         [System.Runtime.InteropServices.DllImport("advapi32.dll")]
-        public static extern int RegQueryValueEx(int hKey, string lpValueName, int lpReserved,
+        public static extern int RegQueryValueEx(UIntPtr hKey, string lpValueName, int lpReserved,
             ref uint lpType, System.Text.StringBuilder lpData, ref uint lpcbData);
 
         [DllImport("Advapi32.dll", EntryPoint = "RegCloseKey")]
-        private static extern uint RegCloseKey(int hKey);
+        private static extern uint RegCloseKey(UIntPtr hKey);
 
         /// <summary>
         /// Constructor
@@ -165,17 +165,17 @@ namespace PreviewIndSetup
                     valueOfRegistry = getResultfromRegistryKey(subKey1);
                     Microsoft.Win32.RegistryKey subKey2 = key1.OpenSubKey(
                         $@"{KEY_BASE_APPLIATION_PATH_RESERVE}\\{ (String)valueOfRegistry }\\{ LOCAL_SERVER32 }");
-                    valueOfRegistry = getResultfromRegistryKey(subKey2);
-                    subKey2.Close();
-                    // Falls back to the Wow6432Node registration when the native one has no
-                    // default value.
+                    valueOfRegistry = subKey2 != null ? getResultfromRegistryKey(subKey2) : null;
+                    subKey2?.Close();
+                    // Falls back to the Wow6432Node registration when the native one is absent or
+                    // has no default value.
                     if (valueOfRegistry == null)
                     {
                         valueOfRegistry = getResultfromRegistryKey(subKey1);
                         Microsoft.Win32.RegistryKey subKey3 = key1.OpenSubKey(
                             $@"{KEY_BASE_APPLIATION_PATH}\\{(String)valueOfRegistry}\\{ LOCAL_SERVER32 }");
-                        valueOfRegistry = getResultfromRegistryKey(subKey3);
-                        subKey3.Close();
+                        valueOfRegistry = subKey3 != null ? getResultfromRegistryKey(subKey3) : null;
+                        subKey3?.Close();
                     }
                 }
                 subKey1.Close();
@@ -212,6 +212,8 @@ namespace PreviewIndSetup
                     Microsoft.Win32.RegistryKey subKey2 = key2.OpenSubKey(
                         $@"{ KEY_BASE_APPLIATION_PATH_RESERVE }\\{ (String)valueOfRegistry }\\{ LOCAL_SERVER32 }");
                     valueOfRegistry = getResultfromRegistryKey(subKey2);
+                    subKey2.Close();
+                    key2.Close();
                 }
                 subKey1.Close();
             }
@@ -224,14 +226,14 @@ namespace PreviewIndSetup
 
         /// <summary>
         /// Reads one value through the native API with an explicit 32-bit or 64-bit view. Returns
-        /// null only when the key cannot be opened.
+        /// null when the key cannot be opened or the value cannot be read.
         /// </summary>
         public static String GetRegKey64(UIntPtr inHive, String inKeyName, RegSAM in32or64key, String inPropertyName)
         {
-            int hkey = 0;
+            UIntPtr hkey = UIntPtr.Zero;
             try
             {
-                uint lResult = RegOpenKeyEx(HKEY_LOCAL_MACHINE, inKeyName, 0, (int)RegSAM.QueryValue | (int)in32or64key, out hkey);
+                uint lResult = RegOpenKeyEx(inHive, inKeyName, 0, (int)RegSAM.QueryValue | (int)in32or64key, out hkey);
                 if (lResult != 0)
                 {
                     return null;
@@ -242,7 +244,8 @@ namespace PreviewIndSetup
                 // number of bytes written.
                 uint lpcbData = 1024;
                 StringBuilder shellFolder = new StringBuilder(1024);
-                RegQueryValueEx(hkey, inPropertyName, 0, ref x, shellFolder, ref lpcbData);
+                if (RegQueryValueEx(hkey, inPropertyName, 0, ref x, shellFolder, ref lpcbData) != 0)
+                    return null;
                 string rVal = shellFolder.ToString();
                 return rVal;
             }
@@ -250,7 +253,7 @@ namespace PreviewIndSetup
             {
                 // Closes only a handle that was actually opened; the finally block also covers the
                 // early return.
-                if (hkey != 0)
+                if (hkey != UIntPtr.Zero)
                     RegCloseKey(hkey);
             }
         }

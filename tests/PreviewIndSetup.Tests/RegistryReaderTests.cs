@@ -96,14 +96,20 @@ namespace PreviewIndSetup.Tests
         {
             String path = NewFile();
             String classId = Register(Constants.VERSION_CC15_DOT, null);
-            String wowKey = $@"SOFTWARE\Classes\Wow6432Node\CLSID\{classId}";
-            keys.Add(wowKey);
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(wowKey + @"\LocalServer32"))
-                key.SetValue(String.Empty, path);
+            String noNativeId = Register(Constants.VERSION_CC17_DOT, null);
+            Registry.LocalMachine.DeleteSubKey($@"SOFTWARE\Classes\CLSID\{noNativeId}\LocalServer32");
+            foreach (String id in new[] { classId, noNativeId })
+            {
+                String wowKey = $@"SOFTWARE\Classes\Wow6432Node\CLSID\{id}";
+                keys.Add(wowKey);
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(wowKey + @"\LocalServer32"))
+                    key.SetValue(String.Empty, path);
+            }
 
             RegistryReader reader = new InstallWorker().getRegistryReader();
 
             Assert.Equal(path, reader.getIndCC15Folder());
+            Assert.Equal(path, reader.getIndCC17Folder());
         }
     }
 }

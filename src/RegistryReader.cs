@@ -165,7 +165,7 @@ namespace PreviewIndSetup
                     valueOfRegistry = getResultfromRegistryKey(subKey1);
                     Microsoft.Win32.RegistryKey subKey2 = key1.OpenSubKey(
                         $@"{KEY_BASE_APPLIATION_PATH_RESERVE}\\{ (String)valueOfRegistry }\\{ LOCAL_SERVER32 }");
-                    valueOfRegistry = subKey2 != null ? getResultfromRegistryKey(subKey2) : null;
+                    valueOfRegistry = getResultfromRegistryKey(subKey2);
                     subKey2?.Close();
                     // Falls back to the Wow6432Node registration when the native one is absent or
                     // has no default value.
@@ -174,7 +174,7 @@ namespace PreviewIndSetup
                         valueOfRegistry = getResultfromRegistryKey(subKey1);
                         Microsoft.Win32.RegistryKey subKey3 = key1.OpenSubKey(
                             $@"{KEY_BASE_APPLIATION_PATH}\\{(String)valueOfRegistry}\\{ LOCAL_SERVER32 }");
-                        valueOfRegistry = subKey3 != null ? getResultfromRegistryKey(subKey3) : null;
+                        valueOfRegistry = getResultfromRegistryKey(subKey3);
                         subKey3?.Close();
                     }
                 }
@@ -286,11 +286,11 @@ namespace PreviewIndSetup
 
         /// <summary>
         /// The empty name selects the key's default value, and the result is null when that value
-        /// is absent.
+        /// or the key itself is absent.
         /// </summary>
         private object getResultfromRegistryKey(Microsoft.Win32.RegistryKey regKey)
         {
-            return regKey.GetValue(String.Empty);
+            return regKey?.GetValue(String.Empty);
         }
 
         private void cleanWrongPaths()

@@ -24,8 +24,8 @@ namespace PreviewIndSetup
         /// Wow6432Node copy of the class registrations, tried only when the native CLSID entry
         /// yields no value.
         /// </summary>
-        const string KEY_BASE_APPLIATION_PATH = @"SOFTWARE\Classes\Wow6432Node\CLSID";
-        const string KEY_BASE_APPLIATION_PATH_RESERVE = @"SOFTWARE\Classes\CLSID";
+        const string KEY_BASE_CLSID_PATH_WOW6432 = @"SOFTWARE\Classes\Wow6432Node\CLSID";
+        const string KEY_BASE_CLSID_PATH = @"SOFTWARE\Classes\CLSID";
         const string KEY_INDESIGN_PATH_CURRENT = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\InDesign.exe";
         const string LOCAL_SERVER32 = @"LocalServer32";
         const string CLSID = @"CLSID";
@@ -164,7 +164,7 @@ namespace PreviewIndSetup
                 {
                     valueOfRegistry = getResultfromRegistryKey(subKey1);
                     Microsoft.Win32.RegistryKey subKey2 = key1.OpenSubKey(
-                        $@"{KEY_BASE_APPLIATION_PATH_RESERVE}\\{ (String)valueOfRegistry }\\{ LOCAL_SERVER32 }");
+                        $@"{KEY_BASE_CLSID_PATH}\\{ (String)valueOfRegistry }\\{ LOCAL_SERVER32 }");
                     valueOfRegistry = getResultfromRegistryKey(subKey2);
                     subKey2?.Close();
                     // Falls back to the Wow6432Node registration when the native one is absent or
@@ -173,7 +173,7 @@ namespace PreviewIndSetup
                     {
                         valueOfRegistry = getResultfromRegistryKey(subKey1);
                         Microsoft.Win32.RegistryKey subKey3 = key1.OpenSubKey(
-                            $@"{KEY_BASE_APPLIATION_PATH}\\{(String)valueOfRegistry}\\{ LOCAL_SERVER32 }");
+                            $@"{KEY_BASE_CLSID_PATH_WOW6432}\\{(String)valueOfRegistry}\\{ LOCAL_SERVER32 }");
                         valueOfRegistry = getResultfromRegistryKey(subKey3);
                         subKey3?.Close();
                     }
@@ -204,13 +204,13 @@ namespace PreviewIndSetup
                 {
                     valueOfRegistry = getResultfromRegistryKey(subKey1);
                     String tmpPath;
-                    tmpPath = $@"{KEY_BASE_APPLIATION_PATH_RESERVE}\{(String)valueOfRegistry}";
+                    tmpPath = $@"{KEY_BASE_CLSID_PATH}\{(String)valueOfRegistry}";
                     // The Registry64 view bypasses WOW64 redirection of the SOFTWARE branch.
                     Microsoft.Win32.RegistryKey key2 = Microsoft.Win32.RegistryKey.OpenBaseKey(
                         Microsoft.Win32.RegistryHive.LocalMachine,
                         Microsoft.Win32.RegistryView.Registry64);
                     Microsoft.Win32.RegistryKey subKey2 = key2.OpenSubKey(
-                        $@"{ KEY_BASE_APPLIATION_PATH_RESERVE }\\{ (String)valueOfRegistry }\\{ LOCAL_SERVER32 }");
+                        $@"{ KEY_BASE_CLSID_PATH }\\{ (String)valueOfRegistry }\\{ LOCAL_SERVER32 }");
                     valueOfRegistry = getResultfromRegistryKey(subKey2);
                     subKey2.Close();
                     key2.Close();

@@ -203,8 +203,6 @@ namespace PreviewIndSetup
                 if (subKey1 != null)
                 {
                     valueOfRegistry = getResultfromRegistryKey(subKey1);
-                    String tmpPath;
-                    tmpPath = $@"{KEY_BASE_CLSID_PATH}\{(String)valueOfRegistry}";
                     // The Registry64 view bypasses WOW64 redirection of the SOFTWARE branch.
                     Microsoft.Win32.RegistryKey key2 = Microsoft.Win32.RegistryKey.OpenBaseKey(
                         Microsoft.Win32.RegistryHive.LocalMachine,
@@ -246,8 +244,7 @@ namespace PreviewIndSetup
                 StringBuilder shellFolder = new StringBuilder(1024);
                 if (RegQueryValueEx(hkey, inPropertyName, 0, ref x, shellFolder, ref lpcbData) != 0)
                     return null;
-                string rVal = shellFolder.ToString();
-                return rVal;
+                return shellFolder.ToString();
             }
             finally
             {

@@ -148,8 +148,8 @@ namespace PreviewIndSetup
         /// <summary>
         /// Gets path for application with defined version.
         /// </summary>
-        /// <param name="fileName">Version suffix of the application class name.</param>
-        private String GetPathForApp(String fileName)
+        /// <param name="versionSuffix">Version suffix of the application class name.</param>
+        private String GetPathForApp(String versionSuffix)
         {
             Object valueOfRegistry = null;
             // The version's CLSID key holds a class id as its default value, and that class's
@@ -159,7 +159,7 @@ namespace PreviewIndSetup
             {
                 Microsoft.Win32.RegistryKey key1 = Microsoft.Win32.Registry.LocalMachine;
                 Microsoft.Win32.RegistryKey subKey1 = key1.OpenSubKey(
-                    $@"{KEY_BASE_APPLICATION}{ fileName }\\{ CLSID }");
+                    $@"{KEY_BASE_APPLICATION}{ versionSuffix }\\{ CLSID }");
                 if (subKey1 != null)
                 {
                     valueOfRegistry = getResultfromRegistryKey(subKey1);
@@ -192,14 +192,14 @@ namespace PreviewIndSetup
         /// registry view so a 32-bit process still sees 64-bit registrations. Returns null on any
         /// exception.
         /// </summary>
-        private String GetPathForX64App(String fileName)
+        private String GetPathForX64App(String versionSuffix)
         {
             Object valueOfRegistry = null;
             try
             {
                 Microsoft.Win32.RegistryKey key1 = Microsoft.Win32.Registry.LocalMachine;
                 Microsoft.Win32.RegistryKey subKey1 = key1.OpenSubKey(
-                    $@"{ KEY_BASE_APPLICATION }{ fileName }\\{ CLSID }");
+                    $@"{ KEY_BASE_APPLICATION }{ versionSuffix }\\{ CLSID }");
                 if (subKey1 != null)
                 {
                     valueOfRegistry = getResultfromRegistryKey(subKey1);
@@ -237,14 +237,14 @@ namespace PreviewIndSetup
                     return null;
                 }
 
-                uint x = 0;
+                uint valueType = 0;
                 // Holds the buffer size in bytes on input, and the call overwrites it with the
                 // number of bytes written.
                 uint lpcbData = 1024;
-                StringBuilder shellFolder = new StringBuilder(1024);
-                if (RegQueryValueEx(hkey, inPropertyName, 0, ref x, shellFolder, ref lpcbData) != 0)
+                StringBuilder valueData = new StringBuilder(1024);
+                if (RegQueryValueEx(hkey, inPropertyName, 0, ref valueType, valueData, ref lpcbData) != 0)
                     return null;
-                return shellFolder.ToString();
+                return valueData.ToString();
             }
             finally
             {
@@ -256,17 +256,17 @@ namespace PreviewIndSetup
         }
 
         /// <summary>
-        /// Reads the default value of the key named by fileName under HKEY_LOCAL_MACHINE. Returns
+        /// Reads the default value of the key named by keyName under HKEY_LOCAL_MACHINE. Returns
         /// null on any exception.
         /// </summary>
-        private String GetPathForAppAlternate(String fileName)
+        private String GetPathForAppAlternate(String keyName)
         {
             Object valueOfRegistry = null;
             try
             {
                 Microsoft.Win32.RegistryKey key1 = Microsoft.Win32.Registry.LocalMachine;
                 Microsoft.Win32.RegistryKey subKey1 = 
-                    key1.OpenSubKey($@"{ fileName }\\{ (String)valueOfRegistry }");
+                    key1.OpenSubKey($@"{ keyName }\\{ (String)valueOfRegistry }");
                 if (subKey1 != null)
                 {
                     valueOfRegistry = getResultfromRegistryKey(subKey1);

@@ -210,7 +210,7 @@ namespace PreviewIndSetup
                     Microsoft.Win32.RegistryKey subKey2 = key2.OpenSubKey(
                         $@"{ KEY_BASE_CLSID_PATH }\\{ (String)valueOfRegistry }\\{ LOCAL_SERVER32 }");
                     valueOfRegistry = getResultfromRegistryKey(subKey2);
-                    subKey2.Close();
+                    subKey2?.Close();
                     key2.Close();
                 }
                 subKey1.Close();
